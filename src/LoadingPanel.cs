@@ -9,6 +9,7 @@ public class LoadingPanel : BasePanel
 
     [HideInInspector]
     public AsyncOperation async_operation;
+    public Text progressText;
     public static void NextScene(string nextScene)
     {
         LoadingPanel.nextScene = nextScene;
@@ -27,7 +28,7 @@ public class LoadingPanel : BasePanel
         async_operation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(scene_name);
         async_operation.allowSceneActivation = false;
 
-        while (async_operation.isDone)
+        while (async_operation.progress < 0.9f)
         {
             yield return new WaitForEndOfFrame();
             UpdateProgress(async_operation.progress);
@@ -40,7 +41,7 @@ public class LoadingPanel : BasePanel
 
     void UpdateProgress(float pec)
     {
-       
+        progressText.text = string.Format("{0}%", (int)(pec * 100));
     }
 
     private void OnEnable()
