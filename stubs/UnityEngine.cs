@@ -110,8 +110,10 @@ namespace UnityEngine
         {
             if (activeSelf != value)
             {
+                activeSelf = true;
+                Component[] all = Engine.Tree(this).SelectMany(g => g.components).ToArray();
                 activeSelf = value;
-                foreach (Component c in Engine.Tree(this).SelectMany(g => g.components).ToArray())
+                foreach (Component c in all)
                 {
                     Engine.Call(c, value ? "OnEnable" : "OnDisable");
                 }

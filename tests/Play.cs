@@ -5,7 +5,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Drives the scene that the example builds, as its player would: frames of 1/60 s and touches on the screen.
-public static class Scene
+public static class Play
 {
     public static Game Start(Game.GameMode mode, int levelIndex = 0)
     {
