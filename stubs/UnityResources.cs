@@ -13,16 +13,22 @@ namespace UnityEngine
     public static class Resources
     {
         static Dictionary<string, JsonElement> files = new Dictionary<string, JsonElement>();
+        static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
         static string Folder(string path)
         {
             return Path.Combine(AppContext.BaseDirectory, "Resources", path);
         }
 
-        // A loaded prefab is not in the scene.
+        // A loaded prefab is not in the scene; the same path gives the same prefab.
         public static Object Load(string path)
         {
-            return File.Exists(Folder(path) + ".json") ? Build(path, false) : null;
+            GameObject prefab;
+            if (!prefabs.TryGetValue(path, out prefab) && File.Exists(Folder(path) + ".json"))
+            {
+                prefabs[path] = prefab = Build(path, false);
+            }
+            return prefab;
         }
 
         public static Object[] LoadAll(string path)

@@ -13,9 +13,9 @@ public class JobTests
         Game game = Play.Start(Game.GameMode.LEVEL);
         Segment seg = game.level.segs[0];
         Play.Run(6);
-        Assert.Equal(7, Play.Balls(seg).Length);
+        Assert.Equal(7, seg.GetComponentsInChildren<BallBase>().Length);
         Play.Shoot(90);
-        Assert.Empty(Play.Balls(seg));
+        Assert.Empty(seg.GetComponentsInChildren<BallBase>());
         Assert.Equal(0, seg.ballNum);
         Play.Run(1);
         Assert.Equal(Game.Status.FINISH, game.status);

@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -64,10 +63,5 @@ public static class Play
     public static float Turned(float from, float to)
     {
         return (to - from + 540) % 360 - 180;
-    }
-
-    public static BallBase[] Balls(Segment seg)
-    {
-        return seg.GetComponentsInChildren<BallBase>().ToArray();
     }
 }
