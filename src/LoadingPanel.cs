@@ -13,7 +13,7 @@ public class LoadingPanel : BasePanel
     public static void NextScene(string nextScene)
     {
         LoadingPanel.nextScene = nextScene;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(nextScene);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Loading");
     }
 
     private void Start()

@@ -153,7 +153,7 @@ public class JobTests
     public void LoadingPanelSwitchesScenesAndShowsItsProgress()
     {
         LoadingPanel.NextScene("Game");
-        Assert.Equal("Game", SceneManager.GetActiveScene().name);
+        Assert.Equal("Loading", SceneManager.GetActiveScene().name);
         LoadingPanel panel = Program.Panel<LoadingPanel>();
         StringWriter screen = new StringWriter();
         System.Console.SetOut(screen);
@@ -161,6 +161,7 @@ public class JobTests
         System.Console.SetOut(new StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
         Assert.Equal("progress: 30%,progress: 60%,progress: 90%,progress: 100%", string.Join(",", screen.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries)));
         Assert.Null(Object.FindObjectOfType<LoadingPanel>());
+        Assert.Equal("Game", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
