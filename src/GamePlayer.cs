@@ -37,31 +37,31 @@ public class GamePlayer : MonoBehaviour {
     public void OnTouched(int index, TouchBaseType touchType, Vector2 startPos, Vector2 touchPos)
     {
         //判断是否点击到环境
-        var ray = new Vector3(startPos.x, startPos.y, 0);
+        var point = new Vector3(startPos.x, startPos.y, 0);
         RaycastHit hit;
-        Ray r = lb.game.director.gameCam.ScreenPointToRay(ray);
-        if(Physics.Raycast(r, out hit, 1000f, 1 << LayerMask.NameToLayer("touchHit")))
+        Ray ray = lb.game.director.gameCam.ScreenPointToRay(point);
+        if(Physics.Raycast(ray, out hit, 1000f, 1 << LayerMask.NameToLayer("touchHit")))
         {
             if (touchType == TouchBaseType.TouchBegin)
             {
                 this.touchStarted = true;
             }
-            ray = hit.point;
-            ray = lb.transform.InverseTransformPoint(ray);
+            point = hit.point;
+            point = lb.transform.InverseTransformPoint(point);
             Env env = lb.env;
-            ray = ray - env.transform.localPosition;
-            if (touchStarted && ! (touchWaitTime > 0) && (Mathf.Abs(ray.z) < env.mRect.height * .5f && ((judgeHeight > 0 && judgeHeight > Mathf.Abs(ray.z + env.mRect.height * .5f) / env.mRect.height) || (judgeHeight < 0 && judgeHeight < Mathf.Abs(ray.z + env.mRect.height * .5f) / env.mRect.height - 1))))
+            point = point - env.transform.localPosition;
+            if (touchStarted && ! (touchWaitTime > 0) && (Mathf.Abs(point.z) < env.mRect.height * .5f && ((judgeHeight > 0 && judgeHeight > Mathf.Abs(point.z + env.mRect.height * .5f) / env.mRect.height) || (judgeHeight < 0 && judgeHeight < Mathf.Abs(point.z + env.mRect.height * .5f) / env.mRect.height - 1))))
             {
-                ray.x =  touchPos.x;
-                ray.y = touchPos.y;
-                ray.z = 0;
-                r = lb.game.director.gameCam.ScreenPointToRay(ray);
-                if (Physics.Raycast(r, out hit, 1000f, 1 << LayerMask.NameToLayer("touchHit")))
+                point.x =  touchPos.x;
+                point.y = touchPos.y;
+                point.z = 0;
+                ray = lb.game.director.gameCam.ScreenPointToRay(point);
+                if (Physics.Raycast(ray, out hit, 1000f, 1 << LayerMask.NameToLayer("touchHit")))
                 {
-                    ray = hit.point;
-                    ray = lb.transform.InverseTransformPoint(ray);
+                    point = hit.point;
+                    point = lb.transform.InverseTransformPoint(point);
                     Vector3 pos = transform.localPosition;
-                    float rot = Utils.xAxleVTD(new Vector2(ray.x, ray.z) - new Vector2(pos.x, pos.z));
+                    float rot = Utils.xAxleVTD(new Vector2(point.x, point.z) - new Vector2(pos.x, pos.z));
                     emiter.UpdateRot(rot);
                     if (touchType == TouchBaseType.TouchFinished)
                     {
