@@ -39,7 +39,7 @@ public class LevelBase : MonoBehaviour
             {
                 if (emiterAutos[a].gameObject.activeSelf)
                 {
-                    emiterAutos[a].Emit((a + 1) * 0.18f);
+                    emiterAutos[a].Emit((a + 1) * EmiterClassicAuto.autoDelayDelta);
                 }
             }
         }
@@ -219,7 +219,6 @@ public class LevelBase : MonoBehaviour
     public virtual void InvokeUpdate(float timDelta)
     {
         int i = 0;
-        i = 0;
         while (i < players.Count)
         {
             players[i].InvokeUpdate(timDelta);
