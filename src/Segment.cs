@@ -269,7 +269,7 @@ public class Segment : MonoBehaviour
         float pX = SIZE;
         float pY = pX * Mathf.Sqrt(3);
         Vector2 posVec2 = new Vector2(pX * pos.m_Col, pY * pos.m_Row);
-        float dis = (float)Mathf.Sqrt(Mathf.Pow(posVec2.x, 2) + Mathf.Pow(posVec2.y, 2));
+        float dis = Mathf.Sqrt(Mathf.Pow(posVec2.x, 2) + Mathf.Pow(posVec2.y, 2));
         float numPower = 180 - dis * 1f - ballNum * 0.5f;
         if (numPower < 0)
         {
